@@ -1,0 +1,40 @@
+using UnityEngine;
+public class Egg : Character
+{
+    private void Start()
+    {
+        DelegateInit();
+    }
+
+    private void DelegateInit()
+    {
+        OnGetTarget += Targeting;
+        OnAttack += Attacking;
+        OnKilled += ItemDrop;
+    }
+    private void OnDestroy()
+    {
+        OnGetTarget -= Targeting;
+        OnAttack -= Attacking;
+        OnKilled -= ItemDrop;
+    }
+    private void ItemDrop()
+    {
+        // Drops one random index from the whole PossibleDrop range. An empty array gives index 0.
+        BattleManager.Instance.DropItem(transform.position, Random.Range(0, BattleManager.Instance.PossibleDrop.Length));
+    }
+
+    private void Targeting()
+    {
+        GetTarget(1, OrderMode.Nearest, true);
+    }
+    private void Attacking()
+    {
+        if (Target == null)
+            return;
+        BattleFeedback.Instance.PlaySFXOnce(1);
+        Target[0].TakeDamage(
+            BaseStat.Power * BoonedPower, BattleUtility.Critical(BaseStat.Critical * BoonedCritical),
+            BaseStat.BaseTraits.CriticalKnockback);
+    }
+}

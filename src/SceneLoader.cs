@@ -1,0 +1,9 @@
+using UnityEngine.SceneManagement;
+using UnityEngine;
+
+public class SceneLoader : MonoBehaviour{
+    public void LoadScene(string sn)
+    {
+        SceneManager.LoadSceneAsync(sn);
+    }
+}
