@@ -181,6 +181,7 @@ public class GameManager : MonoBehaviour
 
     public void SetTown(GameObject value)
     {
+        townEnvirontment = Instantiate(value, townEnvirontmentParent).GetComponent<Environtment>();
     }
 
     public void SetBattlground(GameObject value)

@@ -100,6 +100,7 @@ public class OnlineHandler : MonoBehaviour
 
     public void UnlockAchievement(string AchievementID, float value)
     {
+        Social.ReportProgress(AchievementID, value, (success) => { });
     }
 
 }

@@ -35,17 +35,17 @@ public class UnlockingPanel : MonoBehaviour
     public void NextPage(){
         previousButton.SetActive(true);
         offSet += 1;
-        // The next button hides once the offset reaches the requirement count minus four. Example:
-        // with 6 requirements it hides at offset 2.
-        if (offSet >= data.CharacterRequirement.Length - 4) {
+        // The next button hides once the last three requirements are shown. Example: with 6
+        // requirements it hides at offset 3.
+        if (offSet >= data.CharacterRequirement.Length - 3) {
             nextButton.SetActive(false);
         }
         LoadRange();
     }
 
     public void PreviousPage(){
-        nextButton.SetActive(offSet < data.CharacterRequirement.Length - 4);
         offSet -= 1;
+        nextButton.SetActive(offSet < data.CharacterRequirement.Length - 3);
         if (offSet == 0) {
             previousButton.SetActive(false);
         }
