@@ -18,6 +18,11 @@ namespace Example
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         static Material flash;
 
+        /// <summary>The allies' second costume; its animator is named after it (CharacterLibrary.json).</summary>
+        static readonly Dictionary<string, string> Costumes = new Dictionary<string, string> { ["Guard"] = "Royal",
+            ["Hunter"] = "Ranger", ["Acolyte"] = "Cleric", ["Wizard"] = "Archmage", ["Rogue"] = "Assassin",
+            ["Lancer"] = "Dragoon", ["Dryad"] = "Elder", ["Enchanter"] = "Sorceress" };
+
         public static GameObject Get(string name) => prefabs.TryGetValue(name, out var p) ? p : null;
 
         /// <summary>Builds every prefab; run before GameData.Load so the data's prefab names resolve.</summary>
@@ -175,10 +180,7 @@ namespace Example
             c.targetAlly = !ally;
             Set(c, "m_CharacterModel", model);
             extra?.Invoke(c);
-            // The ally costumes' animator (CharacterLibrary.json names it after the costume).
-            var costume = new Dictionary<string, string> { ["Guard"] = "Royal", ["Hunter"] = "Ranger", ["Acolyte"] = "Cleric",
-                ["Wizard"] = "Archmage", ["Rogue"] = "Assassin", ["Lancer"] = "Dragoon", ["Dryad"] = "Elder", ["Enchanter"] = "Sorceress" };
-            if (costume.TryGetValue(name, out var alt)) Controller(name + alt + "Animator");
+            if (Costumes.TryGetValue(name, out var alt)) Controller(name + alt + "Animator");
         }
 
         /// <summary>The character controller: Idle and Moving loop; Attacking fires the AttackTrigger child and returns to Idle.</summary>
