@@ -81,8 +81,8 @@ public class FormationManager : MonoBehaviour
       // Each button captures its own campaign, since foreach variables are scoped per iteration.
       campaignItem.onClick.AddListener(() =>
       {
-        LoadCampaignData(cp);
         gameManager.gamePanels.OpenPanel(campaignPanel);
+        LoadCampaignData(cp);
       });
       campaignObject.Add(campaignItem.gameObject);
     }
