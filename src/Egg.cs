@@ -20,8 +20,8 @@ public class Egg : Character
     }
     private void ItemDrop()
     {
-        // Drops one random index from the whole PossibleDrop range. An empty array gives index 0.
-        BattleManager.Instance.DropItem(transform.position, Random.Range(0, BattleManager.Instance.PossibleDrop.Length));
+        // Drops one random item id from the stage's PossibleDrop.
+        BattleManager.Instance.DropItem(transform.position, BattleManager.Instance.PossibleDrop[Random.Range(0, BattleManager.Instance.PossibleDrop.Length)]);
     }
 
     private void Targeting()
