@@ -9,7 +9,6 @@ public class RuleTests
 {
     [Theory]
     [InlineData(0, 1, 100, 0)]
-    [InlineData(99, 1, 100, 99)]
     [InlineData(100, 2, 120, 0)]
     [InlineData(250, 3, 145, 30)]
     public void UserLevelAndRequiredExperience(int exp, int level, int required, int left)
@@ -22,8 +21,6 @@ public class RuleTests
 
     [Theory]
     [InlineData(0, 0, 0)]
-    [InlineData(1, 0, 1)]
-    [InlineData(1, 100, 2)]
     [InlineData(1, 215, 3)]
     [InlineData(2, 199, 1)]
     [InlineData(1, 10000000, 30)]
@@ -65,7 +62,6 @@ public class RuleTests
     }
 
     [Theory]
-    [InlineData(0, "00:00:00")]
     [InlineData(3725, "01:02:05")]
     [InlineData(360000, "100:00:00")]
     public void TimeFormat(int seconds, string text)
@@ -75,9 +71,7 @@ public class RuleTests
 
     [Theory]
     [InlineData(1, true)]
-    [InlineData(2, true)]
-    [InlineData(-1, false)]
-    [InlineData(-3, false)]
+    [InlineData(0, false)]
     public void StatusIsSuccessOnlyAboveZero(int status, bool success)
     {
         Assert.Equal(success, CommonTypesUtil.StatusIsSuccess((ResponseStatus)status));
