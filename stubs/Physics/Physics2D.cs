@@ -26,8 +26,13 @@ namespace UnityEngine
         internal static void EngineStep()
         {
             List<Collider2D> live = new List<Collider2D>();
+            List<Rigidbody2D> bodies = new List<Rigidbody2D>();
             foreach (Collider2D c in EngineHost.LiveComponents<Collider2D>())
-                if (c.IsLive) live.Add(c);
+                if (c.IsLive)
+                {
+                    live.Add(c);
+                    bodies.Add(c.GetComponentInParent<Rigidbody2D>());
+                }
 
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             List<(Collider2D, Collider2D)> entered = new List<(Collider2D, Collider2D)>();
@@ -37,8 +42,7 @@ namespace UnityEngine
                 {
                     Collider2D a = live[i], b = live[j];
                     if (a.gameObject == b.gameObject) continue;
-                    Rigidbody2D ra = a.GetComponentInParent<Rigidbody2D>(), rb = b.GetComponentInParent<Rigidbody2D>();
-                    if (ra != null && ra == rb) continue;
+                    if (bodies[i] != null && bodies[i] == bodies[j]) continue;
                     if (!a.Overlaps(b)) continue;
                     now.Add((a, b));
                     if (!s_Touching.Contains((a, b)) && !s_Touching.Contains((b, a))) entered.Add((a, b));
