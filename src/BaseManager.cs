@@ -249,6 +249,7 @@ public class BaseManager : MonoBehaviour
         foreach (CharacterUnlocker cu in FindObjectsOfType<CharacterUnlocker>()) cu.Refresh();
         gameManager.user.UnitData.units[m_UpgradedConstruct.CharacterID] = m_UpgradedConstruct;
         upgradeLevelButton.GetComponent<Image>().material = GameConfiguration.AzureMaterial;
+        shardText.text = gameManager.user.Shards.ToString();
         UpdateUpgradePanel();
         gameManager.SaveUserData();
     }

@@ -21,7 +21,7 @@ public class CharacterItemUI : MonoBehaviour
     [HideInInspector]
     public CharacterConstruct construct;
 
-    private void Start() {
+    private void Awake() {
         isActive = true;
     }
 

@@ -113,6 +113,7 @@ public class FormationManager : MonoBehaviour
         gameManager.gamePanels.CloseAllPanel();
         gameManager.SetBattlground(cp.campaignChapterBattleground);
         gameManager.cameraMovement.ToPreBattle();
+        LoadFormationPanel();
       });
       chapterObject.Add(chapter.gameObject);
     }

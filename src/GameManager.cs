@@ -286,11 +286,11 @@ public class GameManager : MonoBehaviour
     public void SetNickname(string nickName)
     {
         user.PlayerNickname = nickName;
-        m_UserNicknameField.onEndEdit.RemoveListener(SetNickname);
     }
 
     public void DoneUserCreation()
     {
+        m_UserNicknameField.onEndEdit.RemoveListener(SetNickname);
         SaveUserData();
         baseManager.LoadUserData();
         m_UserCreationPanel.SetActive(false);

@@ -28,6 +28,7 @@ public class UnlockingPanel : MonoBehaviour
         offSet = -1;
         m_LockedPreview.sprite = cd.DefaultCostume;
         data = cd;
+        nextButton.SetActive(true);
         NextPage();
         previousButton.SetActive(false);
     }

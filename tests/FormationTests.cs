@@ -48,7 +48,11 @@ public class FormationTests : GameFixture
         Assert.Same(Gm.gameLibrary.CharacterLibrary.EnemyData[chapter.stageData[1].waveInfo.m_waveEnemy[0]].CharacterPortrait,
             enemies.GetChild(0).GetChild(0).GetComponent<UnityEngine.UI.Image>().sprite);
 
-        Run("tap FormationCanvas/BottomBar/Town", "wait 2", "tap BaseCanvas/MainBasePanel/BottomBar/Battlefield", "wait 2");
+        // The chosen stage's battle starts from the chapter's formation; abandoning it leads back to town.
+        Run("tap FormationCanvas/BottomBar/Unit", "tap " + Slot(1), "tap FormationCanvas/BottomBar/Battle", "wait 1");
+        Assert.True(Gm.battleCanvas.activeSelf);
+        Assert.Same(chapter.stageData[1].possibleDrop, BattleManager.Instance.PossibleDrop);
+        Run("tap BattleCanvas/Utility/Pause", "tap BattleCanvas/PausePanel/Abandon", "wait 2", "tap BaseCanvas/MainBasePanel/BottomBar/Battlefield", "wait 2");
         Assert.Same(lib.SpecialCampaignData[1].chapterData[0], Gm.ActiveCampaignChapter);
         Assert.Equal(8, Gm.formationManager.m_CharacterItem.Count);
     }
@@ -138,6 +142,11 @@ public class FormationTests : GameFixture
         Assert.All(Open, Assert.True);
         Run("tap " + Slot(5));
         Assert.Equal(new[] { -1, 1, 3, 2, 0, -1 }, Ids);
+        // Saved at cost 9 without the Guard: on the next run's first visit the Guard (rank 3, selected) fits nowhere.
+        Run("down " + Slot(5), "wait 1.2", "up " + Slot(5));
+        EnterGame();
+        Run("tap BaseCanvas/MainBasePanel/BottomBar/Battlefield", "wait 2", "tap " + Slot(1));
+        Assert.Equal(new[] { -1, 1, 3, 2, -1, -1 }, Ids);
     }
 
     [Fact]

@@ -25,7 +25,7 @@ public class ProfileTests : GameFixture
         Assert.True(Find("UserCreationPanel").activeSelf);
         AssertFreshUnits(Game.user);
 
-        Run("type UserCreationPanel/NicknameField Bob", "tap UserCreationPanel/Done", "wait 0.5");
+        Run("type UserCreationPanel/NicknameField Bo", "type UserCreationPanel/NicknameField Bob", "tap UserCreationPanel/Done", "wait 0.5");
         Assert.True(File.Exists(Path.Combine(SaveDir, "playerInfo.dat")));
         Assert.Null(Find("UserCreationPanel"));
         Assert.NotNull(Find("Tutorial(Clone)/Step1"));

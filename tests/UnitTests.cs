@@ -35,7 +35,9 @@ public class UnitTests : GameFixture
     public void UnlockingPagesRequirementsAndUnlocksWhenMetReportingTheFifth()
     {
         NewProfile();
-        Run(Units, "tap " + Item + "[5]/CharacterUnlocker(Clone)", "tap BaseCanvas/UnlockingPanel/Next", "tap BaseCanvas/UnlockingPanel/Next");
+        // The Acolyte's three requirements first: the Lancer's five still page on.
+        Run(Units, "tap " + Item + "[2]/CharacterUnlocker(Clone)", "tap BaseCanvas/UnlockingPanel/Header/Close");
+        Run("tap " + Item + "[5]/CharacterUnlocker(Clone)", "tap BaseCanvas/UnlockingPanel/Next", "tap BaseCanvas/UnlockingPanel/Next");
         Assert.Equal("Wizard", Text("BaseCanvas/UnlockingPanel/Requirement1/Name"));
         Assert.NotNull(Find("BaseCanvas/UnlockingPanel/Requirement3"));
         Assert.Null(Find("BaseCanvas/UnlockingPanel/Next"));
@@ -70,6 +72,7 @@ public class UnitTests : GameFixture
         Owned[0].CharacterExperience = 80000;
         Run(Units, "down " + Up + "LevelUp", "wait 20");
         Assert.Equal(30, Owned[0].CharacterLevel);
+        Assert.Equal(GameManager.Instance.user.Shards.ToString(), Text("BaseCanvas/MainBasePanel/TopBar/Shards"));
         Owned[0].RequiredExperience(out int left);
         Assert.Equal(0, left);
         Assert.Equal("PROMOTION", Text(Up + "Status"));

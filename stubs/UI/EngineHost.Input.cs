@@ -11,8 +11,9 @@ namespace UnityEngine
     {
         // Down, up and click go to the handlers of the first object, from the target up its parents,
         // that has a handler of that kind (Unity's ExecuteHierarchy); enter and exit go to the target and
-        // each of its parents. Only enabled handlers on active objects get them. Each returns whether a
-        // handler got the event. The event data holds Input.mousePosition and the target as the raycast hit.
+        // each of its parents. Only enabled handlers on active objects get them, and nothing when the raycast
+        // misses. Each returns whether a handler got the event. The event data holds Input.mousePosition and
+        // the target as the raycast hit.
         public static bool PointerDown(GameObject target) =>
             ExecuteHierarchy<IPointerDownHandler>(target, (h, e) => h.OnPointerDown(e));
 
@@ -56,6 +57,14 @@ namespace UnityEngine
             };
         }
 
+        // The raycast hits only active objects, and none whose own Graphic is disabled.
+        private static bool Hit(GameObject target)
+        {
+            if (target == null || !target.activeInHierarchy) return false;
+            UI.Graphic graphic = target.GetComponent<UI.Graphic>();
+            return graphic == null || graphic.enabled;
+        }
+
         private static List<T> Handlers<T>(GameObject go) where T : class
         {
             List<T> found = new List<T>();
@@ -71,7 +80,7 @@ namespace UnityEngine
 
         private static bool ExecuteHierarchy<T>(GameObject target, Action<T, PointerEventData> call) where T : class
         {
-            if (target == null || !target.activeInHierarchy) return false;
+            if (!Hit(target)) return false;
             PointerEventData data = PointerData(target);
             for (Transform t = target.transform; t != null; t = t.parent)
             {
@@ -85,7 +94,7 @@ namespace UnityEngine
 
         private static bool ExecuteEach<T>(GameObject target, Action<T, PointerEventData> call) where T : class
         {
-            if (target == null || !target.activeInHierarchy) return false;
+            if (!Hit(target)) return false;
             PointerEventData data = PointerData(target);
             List<GameObject> chain = new List<GameObject>();
             for (Transform t = target.transform; t != null; t = t.parent) chain.Add(t.gameObject);
