@@ -46,20 +46,6 @@ public static class Build
 
     public static object Get(object target, string field) => Field(target, field).GetValue(target);
 
-    /// <summary>The child on that path ("A/B"), inactive ones too, or null.</summary>
-    public static GameObject Child(GameObject parent, string path)
-    {
-        var t = parent.transform;
-        foreach (var part in path.Split('/'))
-        {
-            Transform found = null;
-            for (int i = 0; i < t.childCount && found == null; i++)
-                if (t.GetChild(i).gameObject.name == part) found = t.GetChild(i);
-            if ((t = found) == null) return null;
-        }
-        return t.gameObject;
-    }
-
     /// <summary>A persistent listener on the Button's onClick (argument null: none or the event's).</summary>
     public static void OnClick(GameObject button, Object target, string method, object arg = null)
         => EngineHost.AddPersistentListener((button.GetComponent<Button>() ?? button.AddComponent<Button>()).onClick, target, method, arg);
@@ -83,6 +69,8 @@ public static class Build
     }
 
     public static Image Img(string name, GameObject parent) => Go(name, parent).AddComponent<Image>();
+
+    public static RectTransform Rect(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
 
     /// <summary>An EventTrigger entry of that type with one persistent listener.</summary>
     public static void Trigger(GameObject go, EventTriggerType type, Object target, string method, object arg = null)

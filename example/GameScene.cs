@@ -27,8 +27,6 @@ public static class GameScene
         return s;
     }
 
-    static RectTransform Rect(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
-
     static GameObject Panel(string name, GameObject parent) => Off(Go(name, parent));
 
     static GameObject Close(GameObject panel, GamePanels panels) => Button("Close", Go("Header", panel), panels, "PreviousPanel");
@@ -190,17 +188,9 @@ public static class GameScene
         var town = Go("Town");
         town.transform.position = new Vector3(-163.6f, 0, 0);
         var env = bm.environment = Add<Environtment>(town);
-        var layers = new Transform[5];
-        string[] layerNames = { "ForeGround", "MiddleGround", "BackGround1", "BackGround2", "BackGround3" };
-        for (int i = 0; i < 5; i++)
-        {
-            var l = Go(layerNames[i], town);
-            l.AddComponent<SpriteRenderer>().sprite = Sprites("Town" + layerNames[i])[0];
-            layers[i] = l.transform;
-        }
-        layers[0].gameObject.AddComponent<BoxCollider2D>().size = new Vector2(40, 10);
-        layers[0].gameObject.AddComponent<ClickTest>();
-        (env.foreGround, env.middleGround, env.backGround1, env.backGround2, env.backGround3) = (layers[0], layers[1], layers[2], layers[3], layers[4]);
+        Prefabs.Layers(env, "Town");
+        env.foreGround.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(40, 10);
+        env.foreGround.gameObject.AddComponent<ClickTest>();
         gm.townEnvirontmentParent = town.transform;
         var ground = Go("Battleground");
         ground.transform.position = new Vector3(-80, 0, 0);

@@ -93,12 +93,7 @@ namespace Example
 
             // The battlegrounds the chapters name: five parallax layers.
             foreach (var n in new[] { "ForestBattleground", "TempleBattleground" })
-            {
-                var env = Add<Environtment>(Asset(n));
-                foreach (var (layer, field) in new[] { ("ForeGround", "foreGround"), ("MiddleGround", "middleGround"),
-                    ("BackGround1", "backGround1"), ("BackGround2", "backGround2"), ("BackGround3", "backGround3") })
-                    Set(env, field, Sprited(Go(layer, env.gameObject), n + layer).transform);
-            }
+                Layers(Add<Environtment>(Asset(n)), n);
 
             Sprited(Asset("BattleMana"), "Mana").gameObject.AddComponent<BattleMana>();
             Sprited(Asset("ItemDrop"), "ItemDrop").gameObject.AddComponent<BattleItemDrop>();
@@ -118,13 +113,19 @@ namespace Example
             return go;
         }
 
-        static RectTransform Rect(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
-
         static SpriteRenderer Sprited(GameObject go, string sprite)
         {
             var sr = go.AddComponent<SpriteRenderer>();
             sr.sprite = new Sprite { name = sprite };
             return sr;
+        }
+
+        /// <summary>The five parallax layers of an environment, each with a sprite named after it.</summary>
+        public static void Layers(Environtment env, string sprite)
+        {
+            foreach (var (layer, field) in new[] { ("ForeGround", "foreGround"), ("MiddleGround", "middleGround"),
+                ("BackGround1", "backGround1"), ("BackGround2", "backGround2"), ("BackGround3", "backGround3") })
+                Set(env, field, Sprited(Go(layer, env.gameObject), sprite + layer).transform);
         }
 
         static LayerMask Mask(int layer) => new LayerMask { value = 1 << layer };

@@ -16,9 +16,9 @@ public static class StartScene
         var signIn = Button("SignIn", canvas, manager, "SignIn");
         Text("Text", signIn, "Sign in");
         var start = Button("Start", canvas, loader, "LoadScene", "Game");
-        Text("Text", start, "Start");
+        var startText = Text("Text", start, "Start");
         Set(manager, "m_StartButton", start.GetComponent<Button>());
-        Set(manager, "m_StartText", Child(start, "Text"));
+        Set(manager, "m_StartText", startText);
         Set(manager, "m_SigninButton", signIn);
     }
 }

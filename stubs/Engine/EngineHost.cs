@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -191,15 +192,9 @@ namespace UnityEngine
         }
 
         // Every live component of type T on an active, non-asset GameObject, in creation order.
-        internal static IEnumerable<T> LiveComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in components)
-                if (c is T t && !c.destroyed && c.gameObjectField.IsLive) list.Add(t);
-            return list;
-        }
+        internal static IEnumerable<T> LiveComponents<T>() => LiveComponents(typeof(T)).Cast<T>();
 
-        internal static IEnumerable LiveComponents(Type type)
+        internal static List<Object> LiveComponents(Type type)
         {
             var list = new List<Object>();
             foreach (Component c in components)

@@ -11,7 +11,7 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 s = WorldScale;
+                Vector3 s = transform.lossyScale;
                 return new Vector2(Math.Abs(size.x * s.x) / 2f, Math.Abs(size.y * s.y) / 2f);
             }
         }

@@ -12,7 +12,7 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 s = WorldScale;
+                Vector3 s = transform.lossyScale;
                 return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
             }
         }

@@ -13,24 +13,9 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 s = WorldScale;
+                Vector3 s = transform.lossyScale;
                 Vector3 p = transform.position;
                 return new Vector2(p.x + offset.x * s.x, p.y + offset.y * s.y);
-            }
-        }
-
-        // The product of the local scales up the parent chain (Unity's lossy scale without rotation).
-        internal Vector3 WorldScale
-        {
-            get
-            {
-                Vector3 s = new Vector3(1f, 1f, 1f);
-                for (Transform t = transform; t != null; t = t.parent)
-                {
-                    Vector3 l = t.localScale;
-                    s = new Vector3(s.x * l.x, s.y * l.y, s.z * l.z);
-                }
-                return s;
             }
         }
 
