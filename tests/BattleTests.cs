@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // Jobs 9 (battle) and 10 (survival), then the rules the battle rests on.
@@ -35,8 +34,6 @@ public class BattleTests : GameFixture
     }
 
     static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-    static string Text(string path) => Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
-    static bool Interactable(string path) => Find(path).GetComponent<Button>().interactable;
 
     [Fact]
     public void BattleStartsSpawnsFightsWinsPausesRetriesAndAbandons()

@@ -5,7 +5,6 @@ using Xunit;
 // Jobs 7, 8 and 14: campaigns, formation, camera; then the formation cost rules.
 public class FormationTests : GameFixture
 {
-    const string List = "FormationCanvas/FormationPanel/CharacterList/CharacterItem(Clone)";
     static GameManager Gm => GameManager.Instance;
     static float CamX => Find("Main Camera").transform.position.x;
     static string Slot(int i) => "FormationCanvas/Formation/Slot" + i;
@@ -76,7 +75,7 @@ public class FormationTests : GameFixture
         Run("up " + Slot(1));
         Gm.LoadUserData();
         Assert.Equal(new[] { -1, -1, 1, -1, -1, -1 }, Ids);
-        Assert.Equal("3", Find("FormationCanvas/Formation/Cost").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal("3", Text("FormationCanvas/Formation/Cost"));
     }
 
     [Fact]

@@ -38,6 +38,13 @@ public abstract class GameFixture : IDisposable
 
     protected static GameObject Find(string path) => Host.Find(path);
 
+    /// <summary>The formation panel's unit list entries.</summary>
+    protected const string List = "FormationCanvas/FormationPanel/CharacterList/CharacterItem(Clone)";
+
+    protected static string Text(string path) => Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
+
+    protected static bool Interactable(string path) => Find(path).GetComponent<UnityEngine.UI.Button>().interactable;
+
     public void Dispose()
     {
         EngineHost.Reset();

@@ -8,7 +8,6 @@ using Xunit;
 // Job 11: battle items (stock, drag onto units, release), Egg item drops and mana orbs.
 public class ItemTests : GameFixture
 {
-    const string List = "FormationCanvas/FormationPanel/CharacterList/CharacterItem(Clone)";
     const string Items = "BattleCanvas/BattleResources/Items/Item";
 
     /// <summary>A Guard in the formation, the first battle, the Guard spawned with mana, the items panel open.</summary>
@@ -54,13 +53,13 @@ public class ItemTests : GameFixture
         float wounded = ally.Health, max = ally.BaseStat.Health;
         Assert.True(wounded < max);
         SetStock(0, 2);
-        Assert.Equal("2", Find(Items + "1/Stock").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal("2", Text(Items + "1/Stock"));
 
         Drop(1, ally.transform.position);
         Assert.Equal(Math.Min(max, wounded + max / 2), ally.Health);
         Assert.NotNull(Find("Guard(Clone)/HealEffect(Clone)"));
         Assert.Equal(1, Item(0).Stock);
-        Assert.Equal("1", Find(Items + "1/Stock").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal("1", Text(Items + "1/Stock"));
 
         Run("wait 0.6", $"down {Items}1");
         Assert.Equal(0, Item(0).Stock);

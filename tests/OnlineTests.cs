@@ -39,7 +39,7 @@ public class OnlineTests : GameFixture
         string log = string.Empty;
         for (int i = 0; i < 60 && Find("BattleCanvas/FinishWinPanel") == null; i++)
             log += Run("wait 2") + Logged(() => BattleManager.Instance.enemies.ToList().ForEach(e => e.TakeDamage(100000, false, false)));
-        var playTime = TimeSpan.Parse(Find("BattleCanvas/FinishWinPanel/PlayTime").GetComponent<TMPro.TextMeshProUGUI>().text);
+        var playTime = TimeSpan.Parse(Text("BattleCanvas/FinishWinPanel/PlayTime"));
         Assert.Contains($"Social.ReportScore: {(int)playTime.TotalSeconds} to ", log);
     }
 

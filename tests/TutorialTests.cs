@@ -6,13 +6,10 @@ using Xunit;
 // Jobs 12 (tutorial, its skip by the back key) and 13 (dialog).
 public class TutorialTests : GameFixture
 {
-    const string List = "FormationCanvas/FormationPanel/CharacterList/CharacterItem(Clone)";
     const string Close = "FormationCanvas/FormationPanel/Header/Close";
     const string Battle = "FormationCanvas/BottomBar/Battle";
 
     static bool Step(int n) => Find("Tutorial(Clone)/Step" + n) != null;
-
-    static bool Interactable(string path) => Find(path).GetComponent<Button>().interactable;
 
     /// <summary>A later run on the same save folder: true when the saved profile still asks for the tutorial.</summary>
     bool TutorialOnReload()

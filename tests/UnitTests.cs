@@ -9,7 +9,6 @@ public class UnitTests : GameFixture
     const string Units = "tap BaseCanvas/MainBasePanel/BottomBar/Units", Close = "tap BaseCanvas/UnitPanel/Header/Close";
 
     static CharacterConstruct[] Owned => GameManager.Instance.user.UnitData.units;
-    static string Text(string path) => Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
 
     [Fact]
     public void UnitPanelListsAlliesAndShowsTheChosenOnesDetails()
