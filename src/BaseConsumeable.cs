@@ -61,6 +61,9 @@ public class BaseConsumeable : MonoBehaviour
 
   private void Enter()
   {
+    // A re-entry cancels a pending Exit and keeps the Hold already running.
+    CancelInvoke(nameof(Exit));
+    if (isValid) return;
     Show(true);
     StartCoroutine(Hold());
   }
@@ -115,6 +118,12 @@ public class BaseConsumeable : MonoBehaviour
     // Only units on the side the item targets are collected; a unit that enters twice is added
     // twice.
     if (chr && chr.isAlly == targetAlly) m_target.Add(chr);
+  }
+
+  private void OnTriggerExit2D(Collider2D other)
+  {
+    var chr = other.GetComponent<Character>();
+    if (chr) m_target.Remove(chr);
   }
 
   private void UpdateLayer()

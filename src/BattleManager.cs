@@ -164,6 +164,8 @@ public class BattleManager : MonoBehaviour {
         // the value.
         Mana = 0;
         AddMana(0);
+        // A boon still waiting out its duration when the last battle ended never took itself off.
+        m_manaRegenerationBoon = 1;
         StartCoroutine(ManaRegeneration());
         UpgradeTier();
 

@@ -408,7 +408,7 @@ public class Character : MonoBehaviour, IKillable, IDamageable
 		if (CurrentState == CharacterState.Dead)
 			return;
 
-		if (BattleUtility.Critical(BaseStat.Evasion))
+		if (BattleUtility.Critical(BaseStat.Evasion * m_BoonEvasion))
 		{
 			BattleFeedback.Instance.ShowMissText(transform.position);
 			return;
@@ -419,7 +419,7 @@ public class Character : MonoBehaviour, IKillable, IDamageable
 
 		// Damage is clamped to 0..max health, so one hit can never push Health below minus max
 		// health and never heals.
-		float dmgTaken = Mathf.Clamp(BattleUtility.Damage(damageTaken, critical, (BaseStat.Defense + m_BoonDefense)), 0, BaseStat.Health);
+		float dmgTaken = Mathf.Clamp(BattleUtility.Damage(damageTaken, critical, (BaseStat.Defense * m_BoonDefense)), 0, BaseStat.Health);
         BattleFeedback.Instance.ShowVitalityFeedback(dmgTaken, transform.position, critical ? BattleFeedback.BattleFeedBackType.crit : isAlly ? BattleFeedback.BattleFeedBackType.dmgally : BattleFeedback.BattleFeedBackType.dmgenemy);
         Health -= dmgTaken;
 		StartCoroutine(Attacked(critical));

@@ -216,6 +216,8 @@ public struct CharacterConstruct
     public int RequiredExperience(out int leftOutExp)
     {
         leftOutExp = CharacterExperience;
+        // Tier 0 is locked: as in CharacterLevel, a zero requirement would never end the loop below.
+        if (m_Tier == 0) return 0;
         int _buffer_level = 1;
         int _requiredExp = 100 * m_Tier;
         while (leftOutExp >= _requiredExp)

@@ -242,13 +242,14 @@ public class GameManager : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + "/playerInfo.dat"))
         {
             BinaryFormatter formatter = new BinaryFormatter();
-            FileStream stream = File.Open(Application.persistentDataPath + "/playerInfo.dat", FileMode.Open);
+            using (FileStream stream = File.Open(Application.persistentDataPath + "/playerInfo.dat", FileMode.Open))
+            {
+                user = (UserData)formatter.Deserialize(stream);
 
-            user = (UserData)formatter.Deserialize(stream);
+                user.Init();
 
-            user.Init();
-
-            stream.Close();
+                stream.Close();
+            }
 
             baseManager.LoadUserData();
             

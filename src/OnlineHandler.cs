@@ -95,7 +95,7 @@ public class OnlineHandler : MonoBehaviour
 
     public void RecordEvent(string EventID, int value)
     {
-        PlayGamesPlatform.Instance.Events.IncrementEvent(EventID, 1);
+        PlayGamesPlatform.Instance.Events.IncrementEvent(EventID, (uint)value);
     }
 
     public void UnlockAchievement(string AchievementID, float value)

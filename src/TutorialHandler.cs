@@ -56,6 +56,19 @@ public class TutorialHandler : MonoBehaviour
     public void SkipTutorial()
     {
         GameManager.Instance.gamePanels.OnBack -= CancelSkip;
+        // The skip can leave a step's listener attached; none may call into the destroyed handler. The
+        // unit items are looked up before the panels close.
+        m_Step1Button.onClick.RemoveListener(StepOne);
+        if (m_Step3Button) m_Step3Button.onClick.RemoveListener(StepThree);
+        if (m_Step7Button) m_Step7Button.onClick.RemoveListener(StepSeven);
+        if (m_Step8Button) m_Step8Button.onClick.RemoveListener(StepEight);
+        if (m_Step10Button) m_Step10Button.onClick.RemoveListener(StepTen);
+        if (m_Step11Button) m_Step11Button.onClick.RemoveListener(StepEleven);
+        foreach (CharacterItemUI item in FindObjectsOfType<CharacterItemUI>())
+        {
+            item.OnClick -= StepFour;
+            item.OnClick -= StepFive;
+        }
         GameManager.Instance.gamePanels.CloseAllPanel();
 
         FinishTutorial();

@@ -127,7 +127,7 @@ public class WaveHandler : MonoBehaviour
             // steps it could exceed the enemy list length.
             spawnType = Mathf.CeilToInt(m_ActiveWave.m_waveEnemy.Length * (step / (segments * 3)));
 
-            yield return new WaitForSeconds(Mathf.Clamp(Random.Range(0.1f, 6f) * (step / (8 * tier * cycle)), 2f, 12f));
+            yield return new WaitForSeconds(Mathf.Clamp(Random.Range(0.1f, 6f) * (step / (8f * tier * cycle)), 2f, 12f));
 
             for (int i = 0; i < spawnType; i++) {
                 CharacterConstruct cc = new CharacterConstruct(false, m_ActiveWave.m_waveEnemy[i], tier, exp, new List<int> { 0 }, 0);

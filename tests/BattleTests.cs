@@ -123,12 +123,12 @@ public class BattleTests : GameFixture
         Assert.Equal(100, dodger.Health);
 
         var c = Unit(false, 0, defense: 5);
-        c.TakeDamage(4, false, false);           // below defense (5 + boon 1): never heals
+        c.TakeDamage(4, false, false);           // below defense (5 times boon 1): never heals
         Assert.Equal(100, c.Health);
         c.TakeDamage(16, false, false);
-        Assert.Equal(90, c.Health);
+        Assert.Equal(89, c.Health);
         c.TakeDamage(16, true, true);            // doubled, and a critical knockback roots
-        Assert.Equal(64, c.Health);
+        Assert.Equal(62, c.Health);
         Assert.Equal(CharacterState.Rooted, c.CurrentState);
         var big = Unit(false, 0);
         big.TakeDamage(10000, false, false);
@@ -150,12 +150,12 @@ public class BattleTests : GameFixture
         Run("wait 0.5");
         Assert.Equal(1f, c.BoonedPower);
 
-        c.Poison(11, 3f, "p");                    // 11 - (0 + 1) a tick at 0, 1 and 2 s
+        c.Poison(11, 3f, "p");                    // 11 - 0 a tick at 0, 1 and 2 s
         Run("wait 3.5");
-        Assert.Equal(70, c.Health);
+        Assert.Equal(67, c.Health);
         c.Regeneration(4, 3f, "r");
         Run("wait 3.5");
-        Assert.Equal(82, c.Health);
+        Assert.Equal(79, c.Health);
         var immune = Unit(false, 0, traits: new CharacterTraits(false, false, false, false, true, false));
         immune.Poison(11, 3f, "p");
         Run("wait 1");

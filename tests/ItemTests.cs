@@ -52,10 +52,18 @@ public class ItemTests : GameFixture
         ally.TakeDamage(200, false, false);
         float wounded = ally.Health, max = ally.BaseStat.Health;
         Assert.True(wounded < max);
-        SetStock(0, 2);
-        Assert.Equal("2", Text(Items + "1/Stock"));
+        SetStock(0, 3);
+        Assert.Equal("3", Text(Items + "1/Stock"));
 
-        Drop(1, ally.transform.position);
+        Vector3 at = ally.transform.position;
+        Run($"down {Items}1", "enter BackCanvas/UtilityArea", FormattableString.Invariant($"point {at.x} {at.y}"), "wait 0.2",
+            FormattableString.Invariant($"point {at.x + 20} {at.y}"), "wait 0.2", "release");
+        Assert.Equal(wounded, ally.Health); // the ally left the potion's area before the release
+        Run("wait 0.6", $"down {Items}1", "enter BackCanvas/UtilityArea");
+        EngineHost.PointerExit(Find("BackCanvas/UtilityArea"));
+        Run("enter BackCanvas/UtilityArea"); // within the 0.1 s of the delayed exit
+        at = ally.transform.position;
+        Run(FormattableString.Invariant($"point {at.x} {at.y}"), "wait 0.2", "release");
         Assert.Equal(Math.Min(max, wounded + max / 2), ally.Health);
         Assert.NotNull(Find("Guard(Clone)/HealEffect(Clone)"));
         Assert.Equal(1, Item(0).Stock);

@@ -30,12 +30,14 @@ public class RuleTests
         Assert.Equal(level, enemy.CharacterLevel);
     }
 
-    [Fact]
-    public void EnemyRequiredExperienceGivesTheRemainder()
+    [Theory]
+    [InlineData(1, 115, 30)]
+    [InlineData(0, 0, 130)] // locked: no requirement, and the loop ends
+    public void EnemyRequiredExperienceGivesTheRemainder(int tier, int required, int left)
     {
-        CharacterConstruct enemy = new CharacterConstruct(false, 0, 1, 130, null, 0);
-        Assert.Equal(115, enemy.RequiredExperience(out int leftOut));
-        Assert.Equal(30, leftOut);
+        CharacterConstruct enemy = new CharacterConstruct(false, 0, tier, 130, null, 0);
+        Assert.Equal(required, enemy.RequiredExperience(out int leftOut));
+        Assert.Equal(left, leftOut);
     }
 
     [Fact]

@@ -78,6 +78,7 @@ public class TutorialTests : GameFixture
         Assert.True(Interactable(Battle));
         Run("tap FormationCanvas/BottomBar/Unit");
         Assert.True(Interactable(Close));
+        Assert.DoesNotContain("Exception", Run($"tap {List}[0]")); // step four's listener went with the tutorial
         Run("key escape", "key escape");
         Assert.NotNull(Find("FrontCanvas/QuitPanel")); // the back key no longer goes to the tutorial
         Assert.False(TutorialOnReload());

@@ -22,7 +22,8 @@ namespace UnityEngine
 
         // After Update each frame: every pair of enabled colliders on active objects that overlaps now
         // and did not at the last step gets OnTriggerEnter2D on both sides (and on the GameObject of the
-        // Rigidbody2D a collider belongs to). Colliders of one GameObject or one body never pair.
+        // Rigidbody2D a collider belongs to); a pair that overlapped and no longer does gets
+        // OnTriggerExit2D the same way. Colliders of one GameObject or one body never pair.
         internal static void EngineStep()
         {
             List<Collider2D> live = new List<Collider2D>();
@@ -48,23 +49,31 @@ namespace UnityEngine
                     if (!s_Touching.Contains((a, b)) && !s_Touching.Contains((b, a))) entered.Add((a, b));
                 }
             }
+            List<(Collider2D, Collider2D)> exited = new List<(Collider2D, Collider2D)>();
+            foreach ((Collider2D a, Collider2D b) in s_Touching)
+                if (!now.Contains((a, b)) && !now.Contains((b, a))) exited.Add((a, b));
             s_Touching = now;
 
             foreach ((Collider2D a, Collider2D b) in entered)
             {
-                Send(a, b);
-                Send(b, a);
+                Send(a, b, "OnTriggerEnter2D");
+                Send(b, a, "OnTriggerEnter2D");
+            }
+            foreach ((Collider2D a, Collider2D b) in exited)
+            {
+                Send(a, b, "OnTriggerExit2D");
+                Send(b, a, "OnTriggerExit2D");
             }
         }
 
-        static void Send(Collider2D self, Collider2D other)
+        static void Send(Collider2D self, Collider2D other, string message)
         {
             if (self == null || other == null) return;
             GameObject go = self.gameObject;
-            EngineHost.SendMessageToAll(go, "OnTriggerEnter2D", other);
+            EngineHost.SendMessageToAll(go, message, other);
             Rigidbody2D body = self.GetComponentInParent<Rigidbody2D>();
             if (body != null && body.gameObject != go && self != null && other != null)
-                EngineHost.SendMessageToAll(body.gameObject, "OnTriggerEnter2D", other);
+                EngineHost.SendMessageToAll(body.gameObject, message, other);
         }
 
         internal static void Reset()
