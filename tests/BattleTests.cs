@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 9 (battle) and 10 (survival), then the rules the battle rests on.
+// Battles and survival stages, then the rules the battle rests on.
 public class BattleTests : GameFixture
 {
     const string Res = "BattleCanvas/BattleResources/", Spawn = Res + "Allies/Spawn";

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 7, 8 and 14: campaigns, formation, camera; then the formation cost rules.
+// Campaigns, formation, camera; then the formation cost rules.
 public class FormationTests : GameFixture
 {
     static GameManager Gm => GameManager.Instance;

@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Job 11: battle items (stock, drag onto units, release), Egg item drops and mana orbs.
+// Battle items (stock, drag onto units, release), Egg item drops and mana orbs.
 public class ItemTests : GameFixture
 {
     const string Items = "BattleCanvas/BattleResources/Items/Item";

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 15 (online reports) and 16 (small parts: ClickTest, IconPreview, the town environment).
+// Online reports and the small parts: ClickTest, IconPreview, the town environment.
 public class OnlineTests : GameFixture
 {
     /// <summary>What the game logs while a call made by the test runs.</summary>

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2 and 3: first run and profile, settings and sound; the profile rules they rest on.
+// First run and profile, settings and sound; the profile rules they rest on.
 public class ProfileTests : GameFixture
 {
     static GameManager Game => GameManager.Instance;
@@ -87,7 +87,7 @@ public class ProfileTests : GameFixture
         Game.user.FormationData.formations[0].units[0] = Game.user.UnitData.units[0]; // a one-unit formation
         Run("tap FormationCanvas/BottomBar/Battle", "wait 4");
         Assert.Equal("BattleLoop", Music);
-        Game.battleManager.FinishStage(false); // the battle lost (battles are job 9's)
+        Game.battleManager.FinishStage(false); // the battle lost (BattleTests play battles)
         Run("wait 3");
         Assert.Equal("FinishLoop", Music);
         Assert.False(source.loop);

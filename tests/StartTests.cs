@@ -1,6 +1,6 @@
 using Xunit;
 
-// Job 1 and the start of the example: sign in, Start, the game scene asks for a nickname.
+// Sign in and start: the sign-in stand-in, Start, the game scene asks for a nickname.
 public class StartTests : GameFixture
 {
     [Fact]

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 12 (tutorial, its skip by the back key) and 13 (dialog).
+// The tutorial, its skip by the back key, and the dialog.
 public class TutorialTests : GameFixture
 {
     const string Close = "FormationCanvas/FormationPanel/Header/Close";

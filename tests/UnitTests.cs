@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 4 to 6: units, unlocking, upgrading; then the rules they rest on.
+// Units, unlocking, upgrading; then the rules they rest on.
 public class UnitTests : GameFixture
 {
     const string Item = "BaseCanvas/UnitPanel/CharacterList/CharacterItem(Clone)", Up = "BaseCanvas/UnitPanel/Upgrade/";
