@@ -25,7 +25,7 @@ public class BattleItemTriggerButton : MonoBehaviour {
 
     public void UseItem() {
         if (consumeableItem.Stock > 0) {
-            GameManager.Instance.sFXHandler.PlaySFXOnce(0);
+            GameManager.Instance.sFXHandler.PlaySFXOnce(SoundEffectType._UI_BUTTON);
             // The item prefab acts on its own through BaseConsumeable once initialised with the
             // utility area.
             Instantiate(consumeableItem.ItemData.ItemPrefab, Vector3.zero, Quaternion.identity).GetComponent<BaseConsumeable>().Init(GameManager.Instance.utilityArea);

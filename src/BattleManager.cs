@@ -402,7 +402,7 @@ public class BattleManager : MonoBehaviour {
 
     public void SkipFinishProcess() {
         m_FinishProcessSkip = true;
-        gameManager.sFXHandler.PlaySFX(0);
+        gameManager.sFXHandler.PlaySFX(SoundEffectType._UI_BUTTON);
     }
 
     private IEnumerator FinishingProcess() {
@@ -488,16 +488,16 @@ public class BattleManager : MonoBehaviour {
             // On level-up the bar shows full for half a second, then resets and the rate is set to
             // the new level's requirement.
             if(lastLevel < user.Level) {
-                gameManager.sFXHandler.PlaySFXOnce(1);
+                gameManager.sFXHandler.PlaySFXOnce(SoundEffectType._UI_LOADING);
                 lastLevel = user.Level;
                 lvlText.text = "lv " + lastLevel;
                 lvlProgress.anchoredPosition = new Vector2(377.5f, -1.2f);
                 yield return new WaitForSeconds(.5f);
                 lvlProgress.anchoredPosition = new Vector2(90f, -1.2f);
                 speed = required;
-                gameManager.sFXHandler.PlaySFX(2);
+                gameManager.sFXHandler.PlaySFX(SoundEffectType._UI_UPGRADE);
             }
-            gameManager.sFXHandler.PlaySFXOnce(1);
+            gameManager.sFXHandler.PlaySFXOnce(SoundEffectType._UI_LOADING);
             yield return null;
         }
         m_FinishTownButton.SetActive(true);

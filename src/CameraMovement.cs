@@ -41,7 +41,7 @@ public class CameraMovement : MonoBehaviour
     {
         m_gameManager.baseManager.LoadUserData();
         
-        m_gameManager.sFXHandler.PlaySFXOnce(0);
+        m_gameManager.sFXHandler.PlaySFXOnce(SoundEffectType._UI_BUTTON);
         m_gameManager.battleCanvas.SetActive(false);
         m_gameManager.formationCanvas.SetActive(false);
 
@@ -73,7 +73,7 @@ public class CameraMovement : MonoBehaviour
 
     public void ToPreBattle()
     {
-        m_gameManager.sFXHandler.PlaySFXOnce(0);
+        m_gameManager.sFXHandler.PlaySFXOnce(SoundEffectType._UI_BUTTON);
         m_gameManager.battleCanvas.SetActive(false);
         m_gameManager.formationCanvas.SetActive(true);
         m_gameManager.baseCanvas.SetActive(false);

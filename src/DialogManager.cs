@@ -41,7 +41,7 @@ public class DialogManager : MonoBehaviour
 
   public void SkipSentence()
   {
-    gameManager.sFXHandler.PlaySFXOnce(0);
+    gameManager.sFXHandler.PlaySFXOnce(SoundEffectType._UI_BUTTON);
     // A first tap finishes the current line at once; a second tap moves to the next one.
     if (m_SentencePointer < m_CurrentSentence.Length)
     {

@@ -142,7 +142,7 @@ public class FormationManager : MonoBehaviour
         // Unselecting also fires this event, so only the newly selected toggle loads data.
         if (newStage.isOn)
         {
-          gameManager.sFXHandler.PlaySFXOnce(0);
+          gameManager.sFXHandler.PlaySFXOnce(SoundEffectType._UI_BUTTON);
           LoadStageData(sd);
           gameManager.ActiveStageData = sd;
         }

@@ -20,7 +20,7 @@ public class GamePanels : MonoBehaviour
 
     public void ToggleBlock(bool value)
     {
-        GameManager.Instance.sFXHandler.PlaySFXOnce(0);
+        GameManager.Instance.sFXHandler.PlaySFXOnce(SoundEffectType._UI_BUTTON);
         blocked = value;
     }
     
@@ -43,7 +43,7 @@ public class GamePanels : MonoBehaviour
 
     public void OpenPanel(GameObject panel)
     {
-        GameManager.Instance.sFXHandler.PlaySFXOnce(0);
+        GameManager.Instance.sFXHandler.PlaySFXOnce(SoundEffectType._UI_BUTTON);
         panel.SetActive(true); 
         
         m_panelHistory.Add(panel);
@@ -51,7 +51,7 @@ public class GamePanels : MonoBehaviour
 
     public void PreviousPanel()
     {
-        GameManager.Instance.sFXHandler.PlaySFXOnce(0);
+        GameManager.Instance.sFXHandler.PlaySFXOnce(SoundEffectType._UI_BUTTON);
         if (m_panelHistory.Count > 0)
         {
             m_panelHistory[m_panelHistory.Count - 1].SetActive(false);
@@ -65,7 +65,7 @@ public class GamePanels : MonoBehaviour
 
     public void CloseAllPanel()
     {
-        GameManager.Instance.sFXHandler.PlaySFXOnce(0);
+        GameManager.Instance.sFXHandler.PlaySFXOnce(SoundEffectType._UI_BUTTON);
         foreach (GameObject item in m_panelHistory)
         {
             item.SetActive(false);
