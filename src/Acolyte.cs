@@ -62,9 +62,7 @@ public class Acolyte : Character
         {
             if (!t) continue;
 
-            bool heal = t.TakeHeal(BaseStat.Power + BoonedPower);
-
-            if (heal)
+            if (t.TakeHeal(BaseStat.Power + BoonedPower))
             {
                 Transform effect = Instantiate(healEffect, t.transform.position + new Vector3(0, -0.02f, -1f), Quaternion.identity).transform;
                 SpriteRenderer effRenderer = effect.GetComponentInChildren<SpriteRenderer>();

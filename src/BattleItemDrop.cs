@@ -31,7 +31,7 @@ public class BattleItemDrop : MonoBehaviour {
         // Target is 100 px from the left and a sixth of the screen height up, converted to world
         // space.
         Vector3 viewPort = new Vector3(100, Screen.height / 6f, 0);
-        Vector3 target = Camera.main.ScreenToWorldPoint(viewPort); ;
+        Vector3 target = Camera.main.ScreenToWorldPoint(viewPort);
         while (coeff < 1) {
             viewPort = Vector3.Lerp(origin, target, coeff);
             // Y follows coeff squared, so the drop moves sideways first and rises later, tracing a

@@ -25,7 +25,7 @@ public class BattleMana : MonoBehaviour {
 
         // Aims at a quarter of the screen height, higher than item drops, which aim at a sixth.
         Vector3 viewPort = new Vector3(100, Screen.height / 4f, 0);
-        Vector3 newPos = Camera.main.ScreenToWorldPoint(viewPort); ;
+        Vector3 newPos = Camera.main.ScreenToWorldPoint(viewPort);
         while (coeff < 1) {
             transform.position = Vector3.Lerp(origin, newPos, coeff);
             // Exponential easing: slow start, fast finish, about 1.4 s at 60 fps to go from 0.001

@@ -284,7 +284,7 @@ public class BattleManager : MonoBehaviour {
         List<Character> all = new List<Character>(allies);
         all.AddRange(enemies);
         foreach(Character c in all) {
-            c.SetState(global::CharacterState.Dead);
+            c.SetState(CharacterState.Dead);
         }
     }
 

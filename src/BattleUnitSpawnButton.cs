@@ -51,7 +51,7 @@ public class BattleUnitSpawnButton : MonoBehaviour {
 
         // Only tier 0 or 1 units start interactable; higher tiers stay grayed until
         // ToggleAvailability(true) is called elsewhere.
-        ToggleAvailability((cc.Tier <= 1));
+        ToggleAvailability(cc.Tier <= 1);
     }
 
     public void ToggleAvailability (bool value) {

@@ -643,8 +643,7 @@ public class Character : MonoBehaviour, IKillable, IDamageable
 		Vector3 currentPos = transform.position;
 
 		List<Character> t_targetList = new List<Character>(targetAlly ? stageManager.allies : stageManager.enemies);
-		int t_baseCount = t_targetList.Count;
-		if (t_baseCount == 0)
+		if (t_targetList.Count == 0)
 		{
 			Target = null;
 			return;

@@ -326,8 +326,7 @@ public struct CharacterConstruct
                     }
                 }
             }
-            BaseCharacterStat result = new BaseCharacterStat(modHealth, modPower, modDefense, modAttackRate, modMoveSpeed, modEvasion, modCritical, modRange, new CharacterTraits(modTimid, modCritKB, modRootIm, modKBIm, modPoiIm, modSlowIm));
-            return result;
+            return new BaseCharacterStat(modHealth, modPower, modDefense, modAttackRate, modMoveSpeed, modEvasion, modCritical, modRange, new CharacterTraits(modTimid, modCritKB, modRootIm, modKBIm, modPoiIm, modSlowIm));
         }
     }
     /// <summary>

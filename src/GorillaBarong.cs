@@ -92,7 +92,7 @@ public class GorillaBarong : Character
                     new CharacterConstruct(false, minionID[Random.Range(0, 3)],
                     Construct.Tier,
                     Construct.CharacterExperience / 10,
-                    new System.Collections.Generic.List<int>(1), 0), false);
+                    new List<int>(1), 0), false);
                     yield return new WaitForSeconds(0.1f);
                 }
             }
