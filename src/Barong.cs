@@ -56,9 +56,9 @@ public class Barong : Character
         attackArea.gameObject.SetActive(false);
     }
 
-    private void TriggerAttack(CollisionEffectTrigger trigger, Character value)
+    private void TriggerAttack(CollisionEffectTrigger trigger, Character other)
     {
-        value.TakeDamage(BaseStat.Power * BoonedPower * 0.7f,
+        other.TakeDamage(BaseStat.Power * BoonedPower * 0.7f,
         BattleUtility.Critical(BaseStat.Critical * BoonedCritical),
         BaseStat.BaseTraits.CriticalKnockback);
         BattleFeedback.Instance.PlaySFXDedicated(6);

@@ -103,7 +103,7 @@ public class CameraMovement : MonoBehaviour
         m_Busy = false;
     }
 
-    private IEnumerator MoveTo(float xOffset)
+    private IEnumerator MoveTo(float targetX)
     {
         Vector3 newPos = gameObject.transform.position;
         float xPos = newPos.x;
@@ -113,7 +113,7 @@ public class CameraMovement : MonoBehaviour
         while(t < 1)
         {
             t += Time.deltaTime * (1 - t + Time.deltaTime) * 4;
-            newPos.x = Mathf.Lerp(xPos, xOffset, t);
+            newPos.x = Mathf.Lerp(xPos, targetX, t);
             var pos = gameObject.transform.position.x;
 
             gameObject.transform.position = newPos;
@@ -181,13 +181,13 @@ public class CameraMovement : MonoBehaviour
         var t = 0f;
         deltaPos = deltaPos * Time.deltaTime * Time.deltaTime;
 
-        var xPos = deltaPos;
+        var startDelta = deltaPos;
 
         while(!Drag && t<1)
         {
             var pos = gameObject.transform.position.x;
             this.transform.position = new Vector3(Mathf.Clamp(transform.position.x - (deltaPos), minX, maxX), 0, -10);
-            deltaPos = Mathf.Lerp(xPos, 0, t);
+            deltaPos = Mathf.Lerp(startDelta, 0, t);
             UpdateEnvirontment(pos - gameObject.transform.position.x);
             minimapCamera.anchoredPosition = new Vector2(80 + gameObject.transform.position.x, 0) * 10;
             t += Time.deltaTime;

@@ -54,7 +54,7 @@ public class Character : MonoBehaviour, IKillable, IDamageable
 	public event AttackAction OnAttack;
 
 	public delegate void AttackedAction();
-	public event AttackAction OnAttacked;
+	public event AttackedAction OnAttacked;
 
 	public delegate void BoonAction(StatType st, float val, float dur, out float value, out float duration);
 	public event BoonAction OnReceiveBoon;

@@ -40,8 +40,8 @@ public class CharacterItemUI : MonoBehaviour
     /// <summary>
     /// Non-ally constructs clear the item; tier 0 shows as locked with "???" and disabled controls.
     /// </summary>
-    public void LoadItemUI(CharacterConstruct cot) {
-        construct = cot;
+    public void LoadItemUI(CharacterConstruct newConstruct) {
+        construct = newConstruct;
         if (!construct.IsAlly) {
             Clear();
             return;
@@ -63,7 +63,7 @@ public class CharacterItemUI : MonoBehaviour
                 rankSymbol.enabled = true;
             }
             if (levelProgress) {
-                int leftOut; float requiredExp = cot.RequiredExperience(out leftOut);
+                int leftOut; float requiredExp = newConstruct.RequiredExperience(out leftOut);
                 levelProgress.enabled = true;
                 // Fill is experience into the current level divided by what that level needs.
                 levelProgress.fillAmount = (leftOut / requiredExp);

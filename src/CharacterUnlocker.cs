@@ -21,13 +21,13 @@ public class CharacterUnlocker : MonoBehaviour
     }
 
     public void Refresh() {
-        bool refreshed = true;
+        bool requirementsMet = true;
         foreach (CharacterRequirement cr in GameManager.Instance.gameLibrary.GetCharacterData(edited.construct).CharacterRequirement) {
-            if (!cr.RequirementMet) refreshed = false;
+            if (!cr.RequirementMet) requirementsMet = false;
         }
-        unlockButton.SetActive(refreshed);
+        unlockButton.SetActive(requirementsMet);
         // The overlay stops opening the panel once the character can be unlocked.
-        GetComponent<Button>().interactable = !refreshed;
+        GetComponent<Button>().interactable = !requirementsMet;
     }
 
     public void Unlock() {
@@ -41,12 +41,12 @@ public class CharacterUnlocker : MonoBehaviour
         gm.baseManager.LoadCharacterData(edited.construct.CharacterID);
         gm.baseManager.LoadUpgradePanel();
         gm.SaveUserData();
-        int x = 0;
+        int unlockedCount = 0;
         // The collect-all achievement is reported when exactly five characters are unlocked.
         foreach (CharacterConstruct cc in gm.user.UnitData.units)
-            if (cc.Tier > 0) x++;
+            if (cc.Tier > 0) unlockedCount++;
         //achieve collect all character;
-        if (x == 5) Social.ReportProgress("ACHIEVEMENT_ID_PLACEHOLDER", 100, (success) => { });
+        if (unlockedCount == 5) Social.ReportProgress("ACHIEVEMENT_ID_PLACEHOLDER", 100, (success) => { });
         Destroy(gameObject);
     }
 }

@@ -92,16 +92,16 @@ public class Enchanter : Character
         }
     }
 
-    private void BuffAlly(CollisionEffectTrigger trigger, Character value)
+    private void BuffAlly(CollisionEffectTrigger trigger, Character other)
     {
         // Adds 0.3 power for 5 seconds under a fixed key, so repeated pulses share the same boon
         // entry.
-        value.BoonStat(StatType.Power, "EnchanterPowerBoon", 0.3f, 5f);
+        other.BoonStat(StatType.Power, "EnchanterPowerBoon", 0.3f, 5f);
 
-        Transform Seffect = Instantiate(enchantEffect, value.transform.position + new Vector3(0, -0.02f, 0f), Quaternion.identity).transform;
-        SpriteRenderer effRenderer = Seffect.GetComponentInChildren<SpriteRenderer>();
-        effRenderer.sortingOrder = Mathf.Abs(Mathf.FloorToInt(-Seffect.position.y * 100));
-        Seffect.SetParent(value.gameObject.transform);
-        Destroy(Seffect.gameObject, 1f);
+        Transform effect = Instantiate(enchantEffect, other.transform.position + new Vector3(0, -0.02f, 0f), Quaternion.identity).transform;
+        SpriteRenderer effRenderer = effect.GetComponentInChildren<SpriteRenderer>();
+        effRenderer.sortingOrder = Mathf.Abs(Mathf.FloorToInt(-effect.position.y * 100));
+        effect.SetParent(other.gameObject.transform);
+        Destroy(effect.gameObject, 1f);
     }
 }

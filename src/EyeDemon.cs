@@ -40,9 +40,9 @@ public class EyeDemon : Character
         attackArea.gameObject.SetActive(false);
     }
 
-    private void TriggerAttack(CollisionEffectTrigger trigger, Character value)
+    private void TriggerAttack(CollisionEffectTrigger trigger, Character other)
     {
-        value.TakeDamage(BaseStat.Power * BoonedPower * 0.7f,
+        other.TakeDamage(BaseStat.Power * BoonedPower * 0.7f,
         BattleUtility.Critical(BaseStat.Critical * BoonedCritical),
         BaseStat.BaseTraits.CriticalKnockback);
         // The sound plays on every character hit, since one swing can hit several characters.

@@ -111,7 +111,7 @@ public class FormationManager : MonoBehaviour
         gameManager.ActiveCampaignChapter = cp;
         gameManager.baseCanvas.SetActive(false);
         gameManager.gamePanels.CloseAllPanel();
-        gameManager.SetBattlground(cp.campaignChapterBattleground);
+        gameManager.SetBattleground(cp.campaignChapterBattleground);
         gameManager.cameraMovement.ToPreBattle();
         LoadFormationPanel();
       });
@@ -237,14 +237,14 @@ public class FormationManager : MonoBehaviour
     // The total cost is read from FormationData.Cost.
     var cost = ActiveFormation.Cost;
     m_FormationCost.text = cost.ToString();
-    var nonEmpty = ActiveFormation.MemberExist(gameManager.SelectedCharacter);
+    var selectedInFormation = ActiveFormation.MemberExist(gameManager.SelectedCharacter);
     // The loop assumes six formation slots.
     for (var i = 0; i < 6; i++)
     {
       int memberTier;
       // When the selected unit is already in the formation, a slot counts at the higher of its
       // tier and the selected unit's tier.
-      if (nonEmpty && gameManager.SelectedCharacter.Tier > ActiveFormationUnits[i].Tier)
+      if (selectedInFormation && gameManager.SelectedCharacter.Tier > ActiveFormationUnits[i].Tier)
         memberTier = gameManager.SelectedCharacter.Tier;
       else
         memberTier = ActiveFormationUnits[i].Tier;

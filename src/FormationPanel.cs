@@ -30,9 +30,9 @@ public class FormationPanel : MonoBehaviour {
         CharacterConstruct[] active = manager.ActiveFormationUnits;
         for (int i = 0; i < 6; i++) {
             if (active[i].IsAlly) {
-                int aux = active[i].Tier;
+                int formationTier = active[i].Tier;
                 active[i] = GameManager.Instance.user.UnitData.units[active[i].CharacterID];
-                active[i].Tier = aux;
+                active[i].Tier = formationTier;
                 CharacterItemUI temp = manager.m_CharacterItem[active[i].CharacterID];
                 temp.construct.Tier = active[i].Tier;
                 temp.LoadItemUI(temp.construct);
@@ -68,11 +68,11 @@ public class FormationPanel : MonoBehaviour {
             return;
         }
         if (GameManager.Instance.SelectedCharacter.IsAlly) {
-            int x = 0;
+            int memberIndex = 0;
             // A character already in the formation is moved from its current slot rather than
             // added twice; the recursive call then runs the move branch.
-            if (manager.ActiveFormation.MemberExist(GameManager.Instance.SelectedCharacter, out x)) {
-                lastSelectedUnit = x;
+            if (manager.ActiveFormation.MemberExist(GameManager.Instance.SelectedCharacter, out memberIndex)) {
+                lastSelectedUnit = memberIndex;
                 SetFormationMember(itemIndex);
                 return;
             }

@@ -59,11 +59,11 @@ public class GameConfiguration : ScriptableObject {
     /// <summary>
     /// Expects at least eight stat icons and eight UI icon slots.
     /// </summary>
-    public static void InitBaseStatUI (BaseCharacterDataUIContainer uicon) {
-        Sprite[] ic = GameManager.Instance.gameConfig.statIcon;
+    public static void InitBaseStatUI (BaseCharacterDataUIContainer container) {
+        Sprite[] statIcons = GameManager.Instance.gameConfig.statIcon;
 
         for (int i = 0; i < 8; i++)
-            uicon.icons[i].sprite = ic[i];
+            container.icons[i].sprite = statIcons[i];
     }
 
     /// <summary>

@@ -122,26 +122,26 @@ public class GameManager : MonoBehaviour
 
         foreach (var item in talents)
         {
-            var x = Instantiate(prefab, container).GetComponent<CharacterTalentUI>();
-            x.Init(item, (item.TalentRequirement.Contains(SelectedCharacter.Tier.ToString()) ? true : false));
-            m_TalentItems.Add(x);
+            var talentItem = Instantiate(prefab, container).GetComponent<CharacterTalentUI>();
+            talentItem.Init(item, item.TalentRequirement.Contains(SelectedCharacter.Tier.ToString()));
+            m_TalentItems.Add(talentItem);
         }
     }
 
     public void LoadStage()
     {
-        bool flag = false;
+        bool hasAlly = false;
 
         foreach (var item in formationManager.ActiveFormationUnits)
         {
             if(item.IsAlly)
             {
-                flag = true;
+                hasAlly = true;
                 break;
             }
         }
 
-        if(flag)
+        if(hasAlly)
         {
             bGMHandler.ChangeBGM(1, true);
             gamePanels.CloseAllPanel();
@@ -157,13 +157,13 @@ public class GameManager : MonoBehaviour
 
     public void LoadBattleground()
     {
-        CampaignChapter x= gameLibrary.CampaignLibrary.SpecialCampaignData[1].chapterData[0];
-        ActiveCampaignChapter = x;
+        CampaignChapter chapter = gameLibrary.CampaignLibrary.SpecialCampaignData[1].chapterData[0];
+        ActiveCampaignChapter = chapter;
 
         baseCanvas.SetActive(false);
         gamePanels.CloseAllPanel();
 
-        SetBattlground(x.campaignChapterBattleground);
+        SetBattleground(chapter.campaignChapterBattleground);
 
         cameraMovement.ToPreBattle();
         formationManager.LoadFormationPanel();
@@ -184,7 +184,7 @@ public class GameManager : MonoBehaviour
         townEnvirontment = Instantiate(value, townEnvirontmentParent).GetComponent<Environtment>();
     }
 
-    public void SetBattlground(GameObject value)
+    public void SetBattleground(GameObject value)
     {
         battleEnvirontment = Instantiate(value, battleEnvironmentParent).GetComponent<Environtment>();
     }

@@ -47,13 +47,13 @@ public class GorillaBarong : Character
         attackArea.gameObject.SetActive(false);
     }
 
-    private void TriggerAttack(CollisionEffectTrigger trigger, Character value)
+    private void TriggerAttack(CollisionEffectTrigger trigger, Character other)
     {
         // One smoke effect is created per character hit and destroyed after 2 s.
-        GameObject _vfx_smk = (GameObject)Instantiate(blastSmoke, transform.position, Quaternion.identity);
-        _vfx_smk.transform.localScale = new Vector3((transform.position.x > value.transform.position.x) ? 1 : -1, 1, 1);
+        GameObject _vfx_smk = Instantiate(blastSmoke, transform.position, Quaternion.identity);
+        _vfx_smk.transform.localScale = new Vector3((transform.position.x > other.transform.position.x) ? 1 : -1, 1, 1);
         Destroy(_vfx_smk, 2);
-        value.TakeDamage(BaseStat.Power * BoonedPower * 0.7f,
+        other.TakeDamage(BaseStat.Power * BoonedPower * 0.7f,
         BattleUtility.Critical(BaseStat.Critical * BoonedCritical),
         BaseStat.BaseTraits.CriticalKnockback);
         BattleFeedback.Instance.PlaySFXDedicated(6);

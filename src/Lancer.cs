@@ -49,11 +49,11 @@ public class Lancer : Character
         lanceArea.gameObject.SetActive(false);
     }
 
-    void TriggerAttack(CollisionEffectTrigger trigger, Character value)
+    void TriggerAttack(CollisionEffectTrigger trigger, Character other)
     {
         // Every character inside the area takes 70% of boosted power, so one thrust can hit
         // several foes.
-        value.TakeDamage(BaseStat.Power * BoonedPower * 0.7f, BattleUtility.Critical(BaseStat.Critical * BoonedCritical), BaseStat.BaseTraits.CriticalKnockback);
+        other.TakeDamage(BaseStat.Power * BoonedPower * 0.7f, BattleUtility.Critical(BaseStat.Critical * BoonedCritical), BaseStat.BaseTraits.CriticalKnockback);
         BattleFeedback.Instance.PlaySFXOnce(0);
     }
 }

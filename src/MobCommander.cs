@@ -62,10 +62,10 @@ public class MobCommander : Character
     attackArea.gameObject.SetActive(false);
   }
 
-  private void TriggerAttack(CollisionEffectTrigger trigger, Character value)
+  private void TriggerAttack(CollisionEffectTrigger trigger, Character other)
   {
     // The area hit deals 70% of boosted power; for example, power 100 with a 1.5 boon gives 105.
-    value.TakeDamage(BaseStat.Power * BoonedPower * .7f, BattleUtility.Critical(BaseStat.Critical * BoonedCritical),
+    other.TakeDamage(BaseStat.Power * BoonedPower * .7f, BattleUtility.Critical(BaseStat.Critical * BoonedCritical),
       BaseStat.BaseTraits.CriticalKnockback);
     BattleFeedback.Instance.PlaySFXDedicated(6);
   }

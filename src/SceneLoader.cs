@@ -2,8 +2,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine;
 
 public class SceneLoader : MonoBehaviour{
-    public void LoadScene(string sn)
+    public void LoadScene(string sceneName)
     {
-        SceneManager.LoadSceneAsync(sn);
+        SceneManager.LoadSceneAsync(sceneName);
     }
 }
